@@ -25,6 +25,7 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
     using System.Text.Encodings.Web;
     using Directory = System.IO.Directory;
     using Message = Microsoft.Graph.Models.Message;
+    using SpecialFolder = MailKit.SpecialFolder;
 
     /// <summary>
     /// Handles mail IPC requests. OAuth credentials are kept in static per-process maps keyed by

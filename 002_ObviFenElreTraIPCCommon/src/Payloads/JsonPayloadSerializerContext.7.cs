@@ -1,8 +1,0 @@
-using System.Text.Json.Serialization;
-
-namespace ObviFen.ElreTra.IPC.Common.Payloads
-{
-    [JsonSerializable(typeof(MailRequestBase))]
-    [JsonSerializable(typeof(Endpoint))]
-    public partial class JsonPayloadSerializerContext : JsonSerializerContext { }
-}
