@@ -3,6 +3,7 @@ using Serilog;
 using System.Collections.Concurrent;
 using System.IO.Pipes;
 using System.Text;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 
@@ -20,6 +21,8 @@ public class IpcClient
     private readonly Dictionary<string, (Type Type, IIpcHandler Handler)> handlersByTypeName = [];
     private readonly ConcurrentDictionary<long, TaskCompletionSource<JsonElement>> pendingReplies = new();
     private readonly SemaphoreSlim writeLock = new(1, 1);
+    // Only JSON's own escapes, so that the lines stay readable (no HTML on the pipe).
+    private static readonly JsonSerializerOptions LineOptions = new() { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
     private NamedPipeClientStream? pipe;
     private volatile bool closed;
     private long lastEventId;
@@ -177,7 +180,7 @@ public class IpcClient
             ["Type"] = payload.GetType().Name,
             ["Payload"] = JsonSerializer.SerializeToNode(payload, typeInfo),
         };
-        var bytes = Encoding.UTF8.GetBytes(message.ToJsonString() + "\n");
+        var bytes = Encoding.UTF8.GetBytes(message.ToJsonString(LineOptions) + "\n");
 
         await writeLock.WaitAsync();
         try
