@@ -34,37 +34,37 @@ public static class ServicesApp
             await next();
         });
 
-        // Bereich -> DokNr -> document bytes
-        var documents = new ConcurrentDictionary<string, ConcurrentDictionary<int, byte[]>>();
-        ConcurrentDictionary<int, byte[]> Bereich(string bereich) => documents.GetOrAdd(bereich, _ => new());
+        // Bereich -> DokNr -> the document's bytes and its Data JSON
+        var documents = new ConcurrentDictionary<string, ConcurrentDictionary<int, (byte[] Content, string Data)>>();
+        ConcurrentDictionary<int, (byte[] Content, string Data)> Bereich(string bereich) => documents.GetOrAdd(bereich, _ => new());
 
         const string path = "/api/DokumentVerwaltung/Document";
         app.MapPost(path, async (HttpRequest request) =>
         {
-            var (bereich, content) = await ReadDocument(request);
+            var (bereich, document) = await ReadDocument(request);
             var stored = Bereich(bereich);
             lock (stored)
             {
                 var dokNr = stored.Keys.DefaultIfEmpty(0).Max() + 1;
-                stored[dokNr] = content;
+                stored[dokNr] = document;
                 return Results.Json(new { DokNr = dokNr }, PascalCase);
             }
         });
         app.MapPut(path, async (HttpRequest request) =>
         {
-            var (bereich, content) = await ReadDocument(request);
+            var (bereich, document) = await ReadDocument(request);
             var dokNr = int.Parse(request.Form["DokNr"]!);
             var stored = Bereich(bereich);
             if (!stored.ContainsKey(dokNr))
             {
                 return Results.NotFound();
             }
-            stored[dokNr] = content;
+            stored[dokNr] = document;
             return Results.Json(new { DokNr = dokNr }, PascalCase);
         });
         app.MapGet(path, (string bereich, int dokNr) =>
-            Bereich(bereich).TryGetValue(dokNr, out var content)
-                ? Results.Bytes(content, "application/octet-stream")
+            Bereich(bereich).TryGetValue(dokNr, out var document)
+                ? Results.Bytes(document.Content, "application/octet-stream")
                 : Results.NotFound());
         app.MapDelete(path, (string bereich, int dokNr) => Results.Json(Bereich(bereich).TryRemove(dokNr, out _)));
 
@@ -80,18 +80,19 @@ public static class ServicesApp
     }
 
     /// <summary>
-    /// The Bereich from the "Data" JSON part and the bytes of the "Dokument" file part.
+    /// The Bereich from the "Data" JSON part, with the bytes of the "Dokument" file part and that JSON.
     /// </summary>
-    private static async Task<(string Bereich, byte[] Content)> ReadDocument(HttpRequest request)
+    private static async Task<(string Bereich, (byte[] Content, string Data) Document)> ReadDocument(HttpRequest request)
     {
         var form = await request.ReadFormAsync();
-        using var data = JsonDocument.Parse(form["Data"].ToString());
+        var json = form["Data"].ToString();
+        using var data = JsonDocument.Parse(json);
         using var content = new MemoryStream();
         if (form.Files["Dokument"] is { } file)
         {
             await file.CopyToAsync(content);
         }
-        return (data.RootElement.GetProperty("Bereich").GetString() ?? string.Empty, content.ToArray());
+        return (data.RootElement.GetProperty("Bereich").GetString() ?? string.Empty, (content.ToArray(), json));
     }
 }
 
