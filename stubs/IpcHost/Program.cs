@@ -10,7 +10,7 @@ if (args.Length == 0)
 var waitForEvents = TimeSpan.FromSeconds(args.Length > 1 ? double.Parse(args[1]) : 0);
 var host = new IpcHost.IpcHost(Console.WriteLine);
 using var program = host.StartProgram();
-await host.ConnectAsync();
+await host.ConnectAsync(new CancellationTokenSource(TimeSpan.FromSeconds(60)).Token);
 foreach (var line in File.ReadLines(args[0]).Where(l => !string.IsNullOrWhiteSpace(l)))
 {
     await host.RequestAsync(line);
