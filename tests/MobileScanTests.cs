@@ -41,7 +41,7 @@ public class MobileScanTests(ServicesFixture services)
     }
 
     [Fact]
-    public void EncryptionGivesBackTheTextAndNullForAChangedByte()
+    public void EncryptionGivesBackTheTextForAnyPasswordAndNullForAChangedByte()
     {
         var encrypted = EncryptionService.Encrypt("Beleg 17", Password);
         var changed = Convert.FromBase64String(encrypted);
@@ -49,5 +49,6 @@ public class MobileScanTests(ServicesFixture services)
 
         Assert.Equal("Beleg 17", EncryptionService.Decrypt(encrypted, Password));
         Assert.Null(EncryptionService.Decrypt(Convert.ToBase64String(changed), Password));
+        Assert.Equal("Beleg 18", EncryptionService.Decrypt(EncryptionService.Encrypt("Beleg 18", "geheim"), "geheim"));
     }
 }

@@ -267,7 +267,8 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
                 var localSessionId = r.Endpoint.Authentication.GetLocalSessionIdentifierPrefixedWithApplicationName();
 
                 // Delete various token stored by "GoogleWebAuthorizationBroker" (fixed code path, see https://github.com/googleapis/google-cloud-dotnet/blob/21de081a81fb901cc404f936de14173c9c17a5cb/apis/Google.Apis.Auth/Google.Apis.Auth/OAuth2/GoogleWebAuthorizationBroker.cs#L42)
-                foreach (var tokenFolder in Directory.GetFiles(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), GoogleWebAuthorizationBroker.Folder)).Where(f => Path.GetFileName(f).Contains(localSessionId)))
+                var tokenDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), GoogleWebAuthorizationBroker.Folder);
+                foreach (var tokenFolder in (Directory.Exists(tokenDirectory) ? Directory.GetFiles(tokenDirectory) : []).Where(f => Path.GetFileName(f).Contains(localSessionId)))
                 {
                     try
                     {

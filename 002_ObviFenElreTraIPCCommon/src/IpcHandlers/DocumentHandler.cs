@@ -40,7 +40,7 @@ public class DocumentHandler : IIpcHandler
 	private async Task<object> HandleAddOrUpdateDocumentRequest(AddOrUpdateDocumentRequest addDocumentRequest)
 	{
 		logger.Information("AddOrUpdateDocument {Bereich} {DokNr}: {FileName}", addDocumentRequest.Bereich, addDocumentRequest.DokNr, addDocumentRequest.FileName);
-		var client = new HttpClient();
+		using var client = new HttpClient();
 		AddAuthorization(client, addDocumentRequest);
 
 		var uri = UriHelper.CombineUriWithPath(addDocumentRequest.BaseUrl!, "/api/DokumentVerwaltung/Document");
@@ -77,6 +77,7 @@ public class DocumentHandler : IIpcHandler
 		{
 			response = await client.PostAsync(uri, form);
 		}
+		using var _ = response;
 
 		var result = await response.Content.ReadAsStringAsync();
 		if (response.IsSuccessStatusCode)
@@ -96,7 +97,7 @@ public class DocumentHandler : IIpcHandler
 	private async Task<object> HandleDeleteDocumentRequest(DeleteDocumentRequest deleteDocumentRequest)
 	{
 		logger.Information("DeleteDocument {Bereich}: {DokNr}", deleteDocumentRequest.Bereich, deleteDocumentRequest.DokNr);
-		var client = new HttpClient();
+		using var client = new HttpClient();
 		AddAuthorization(client, deleteDocumentRequest);
 
 		var queryParams = HttpUtility.ParseQueryString(string.Empty);
@@ -105,7 +106,7 @@ public class DocumentHandler : IIpcHandler
 		var url = UriHelper.CombineUriWithPathAndQuery(deleteDocumentRequest.BaseUrl!, "/api/DokumentVerwaltung/Document", queryParams.ToString()!);
 
 		logger.Information("DeleteDocument URI: {Uri}", url);
-		var response = await client.DeleteAsync(url);
+		using var response = await client.DeleteAsync(url);
 		var content = await response.Content.ReadAsStringAsync();
 
 		if (!response.IsSuccessStatusCode)
@@ -123,7 +124,7 @@ public class DocumentHandler : IIpcHandler
 	private async Task<object> HandleGetDocumentRequest(GetDocumentRequest getDocumentRequest)
 	{
 		logger.Information("GetDocument {Bereich}: {DokNr}", getDocumentRequest.Bereich, getDocumentRequest.DokNr);
-		var client = new HttpClient();
+		using var client = new HttpClient();
 		AddAuthorization(client, getDocumentRequest);
 
 		var queryParams = HttpUtility.ParseQueryString(string.Empty);
@@ -132,7 +133,7 @@ public class DocumentHandler : IIpcHandler
 		var url = UriHelper.CombineUriWithPathAndQuery(getDocumentRequest.BaseUrl!, "/api/DokumentVerwaltung/Document", queryParams.ToString()!);
 
 		logger.Information("GetDocument URI: {Uri}", url);
-		var response = await client.GetAsync(url);
+		using var response = await client.GetAsync(url);
 		if (response.IsSuccessStatusCode)
 		{
 			// Create temporary directory for each document

@@ -14,11 +14,12 @@ public static class EncryptionService
         byte[] timestampBytes = Encoding.UTF8.GetBytes(DateTime.UtcNow.ToString("O"));
 
         var iv = RandomNumberGenerator.GetBytes(16); //The IV is always 16 bytes for AES-CBC
+        byte[] keys = DeriveKeys(plainBytes, iv);
 
         using Aes aes = Aes.Create();
         aes.Mode = CipherMode.CBC;
         aes.Padding = PaddingMode.PKCS7;
-        aes.Key = plainBytes;
+        aes.Key = keys[..32];
         aes.IV = iv;
 
         using ICryptoTransform encryptor = aes.CreateEncryptor();
@@ -31,7 +32,8 @@ public static class EncryptionService
         Array.Copy(timestampBytes, message, timestampBytes.Length);
         Array.Copy(cipherBytes, 0, message, timestampBytes.Length, cipherBytes.Length);
 
-        byte[] hmacHash = new HMACSHA256(plainBytes).ComputeHash(message);
+        using var hmac = new HMACSHA256(keys[32..]);
+        byte[] hmacHash = hmac.ComputeHash(message);
 
         // Compose: [IV 16 bytes][HMAC 32 bytes][Timestamp 28 bytes][Encrypted cipher]
         byte[] finalBytes = new byte[iv.Length + hmacHash.Length + timestampBytes.Length + cipherBytes.Length];
@@ -58,6 +60,7 @@ public static class EncryptionService
         Array.Copy(encryptedBytes, ivBytes.Length, hmacBytes, 0, hmacBytes.Length);
         Array.Copy(encryptedBytes, ivBytes.Length + hmacBytes.Length, timestampBytes, 0, timestampBytes.Length);
         Array.Copy(encryptedBytes, ivBytes.Length + hmacBytes.Length + timestampBytes.Length, cipherBytes, 0, cipherBytes.Length);
+        byte[] keys = DeriveKeys(passwordBytes, ivBytes);
 
         // Validate timestamp (e.g., not older than 5 minutes)
         string timestampStr = Encoding.UTF8.GetString(timestampBytes, 0, timestampBytes.Length);
@@ -76,7 +79,7 @@ public static class EncryptionService
         Array.Copy(timestampBytes, messageToVerify, timestampBytes.Length);
         Array.Copy(cipherBytes, 0, messageToVerify, timestampBytes.Length, cipherBytes.Length);
 
-        using var hmac = new HMACSHA256(passwordBytes);
+        using var hmac = new HMACSHA256(keys[32..]);
         byte[] computedHmac = hmac.ComputeHash(messageToVerify);
         if (!CryptographicOperations.FixedTimeEquals(computedHmac, hmacBytes))
         {
@@ -87,12 +90,16 @@ public static class EncryptionService
         using var aes = Aes.Create();
         aes.Mode = CipherMode.CBC;
         aes.Padding = PaddingMode.PKCS7;
-        aes.Key = passwordBytes;
+        aes.Key = keys[..32];
         aes.IV = ivBytes;
 
         using ICryptoTransform decryptor = aes.CreateDecryptor();
         byte[] plainBytes = decryptor.TransformFinalBlock(cipherBytes, 0, cipherBytes.Length);
         return Encoding.UTF8.GetString(plainBytes);
     }
+
+    // The AES key (first 32 bytes) and the HMAC key (last 32) come from the password by PBKDF2, with the message's IV as salt.
+    private static byte[] DeriveKeys(byte[] passwordBytes, byte[] iv)
+        => Rfc2898DeriveBytes.Pbkdf2(passwordBytes, iv, 600_000, HashAlgorithmName.SHA256, 64);
 
 }
