@@ -60,7 +60,6 @@ public static class EncryptionService
         Array.Copy(encryptedBytes, ivBytes.Length, hmacBytes, 0, hmacBytes.Length);
         Array.Copy(encryptedBytes, ivBytes.Length + hmacBytes.Length, timestampBytes, 0, timestampBytes.Length);
         Array.Copy(encryptedBytes, ivBytes.Length + hmacBytes.Length + timestampBytes.Length, cipherBytes, 0, cipherBytes.Length);
-        byte[] keys = DeriveKeys(passwordBytes, ivBytes);
 
         // Validate timestamp (e.g., not older than 5 minutes)
         string timestampStr = Encoding.UTF8.GetString(timestampBytes, 0, timestampBytes.Length);
@@ -79,6 +78,7 @@ public static class EncryptionService
         Array.Copy(timestampBytes, messageToVerify, timestampBytes.Length);
         Array.Copy(cipherBytes, 0, messageToVerify, timestampBytes.Length, cipherBytes.Length);
 
+        byte[] keys = DeriveKeys(passwordBytes, ivBytes);
         using var hmac = new HMACSHA256(keys[32..]);
         byte[] computedHmac = hmac.ComputeHash(messageToVerify);
         if (!CryptographicOperations.FixedTimeEquals(computedHmac, hmacBytes))
