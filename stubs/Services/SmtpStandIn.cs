@@ -37,10 +37,10 @@ public class SmtpStandIn(IConfiguration configuration, ILogger<SmtpStandIn> logg
         return new SmtpServer.SmtpServer(options, services).StartAsync(stoppingToken);
     }
 
-    private class Authenticator(string? user, string? password) : UserAuthenticator
+    private class Authenticator(string? expectedUser, string? expectedPassword) : UserAuthenticator
     {
-        public override Task<bool> AuthenticateAsync(ISessionContext context, string user1, string password1, CancellationToken cancellationToken)
-            => Task.FromResult(user1 == user && password1 == password);
+        public override Task<bool> AuthenticateAsync(ISessionContext context, string user, string password, CancellationToken cancellationToken)
+            => Task.FromResult(user == expectedUser && password == expectedPassword);
     }
 
     private class EmlStore(string folder) : MessageStore

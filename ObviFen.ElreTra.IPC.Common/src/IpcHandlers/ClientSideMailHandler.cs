@@ -268,11 +268,11 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
 
                 // Delete various token stored by "GoogleWebAuthorizationBroker" (fixed code path, see https://github.com/googleapis/google-cloud-dotnet/blob/21de081a81fb901cc404f936de14173c9c17a5cb/apis/Google.Apis.Auth/Google.Apis.Auth/OAuth2/GoogleWebAuthorizationBroker.cs#L42)
                 var tokenDirectory = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), GoogleWebAuthorizationBroker.Folder);
-                foreach (var tokenFolder in (Directory.Exists(tokenDirectory) ? Directory.GetFiles(tokenDirectory) : []).Where(f => Path.GetFileName(f).Contains(localSessionId)))
+                foreach (var tokenFile in (Directory.Exists(tokenDirectory) ? Directory.GetFiles(tokenDirectory) : []).Where(f => Path.GetFileName(f).Contains(localSessionId)))
                 {
                     try
                     {
-                        File.Delete(tokenFolder);
+                        File.Delete(tokenFile);
                     }
                     catch
                     {
@@ -429,7 +429,7 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
             // their own.
             if (r.Endpoint.ApiType == WellKnowApiTypes.SmtpWithUsernamePassword)
             {
-                await SendImap(r);
+                await SendSmtp(r);
             }
             else if (r.Endpoint.ApiType == WellKnowApiTypes.GmailWithApi)
             {
@@ -496,7 +496,7 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
         }
 
         // SMTP client is used to send mails over Simple Mail Transfer Protocol.
-        private static async Task SendImap(MailSendRequest r)
+        private static async Task SendSmtp(MailSendRequest r)
         {
             var message = BuildMimeMessage(r);
 
@@ -651,10 +651,9 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
         }
 
         /// <summary>
-        /// Callers pass the session identifier as username. FileMode.Create overwrites an older
-        /// record, and every failure is silently ignored.
+        /// FileMode.Create overwrites an older record, and every failure is silently ignored.
         /// </summary>
-        private static async Task TrySaveMicrosoftAuthRecord(Azure.Identity.AuthenticationRecord authenticationRecord, string applicationName, string username)
+        private static async Task TrySaveMicrosoftAuthRecord(Azure.Identity.AuthenticationRecord authenticationRecord, string applicationName, string localSessionIdentifier)
         {
             try
             {
@@ -662,7 +661,7 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
                 if (!Directory.Exists(authenticationRecordFolder))
                     Directory.CreateDirectory(authenticationRecordFolder);
 
-                string authenticationRecordFileName = Path.Combine(authenticationRecordFolder, string.Format(MicrosoftGraphAuthenticationRecordFileName, username));
+                string authenticationRecordFileName = Path.Combine(authenticationRecordFolder, string.Format(MicrosoftGraphAuthenticationRecordFileName, localSessionIdentifier));
                 using var fileStream = new FileStream(authenticationRecordFileName, FileMode.Create, FileAccess.Write);
                 await authenticationRecord.SerializeAsync(fileStream, CancellationToken.None).ConfigureAwait(false);
             }
@@ -688,7 +687,7 @@ namespace ObviFen.ElreTra.IPC.Common.IpcHandlers
             {
                 try
                 {
-                    await (tokenCredential.RefreshTokenAsync(CancellationToken.None)).ConfigureAwait(false);
+                    await tokenCredential.RefreshTokenAsync(CancellationToken.None).ConfigureAwait(false);
                 }
                 catch (Exception e)
                 {

@@ -8,13 +8,13 @@ public static class EncryptionService
 {
     public static string Encrypt(string plainText, string password)
     {
-        byte[] plainBytes = Encoding.UTF8.GetBytes(password);
+        byte[] passwordBytes = Encoding.UTF8.GetBytes(password);
         byte[] plainTextBytes = Encoding.UTF8.GetBytes(plainText);
 
         byte[] timestampBytes = Encoding.UTF8.GetBytes(DateTime.UtcNow.ToString("O"));
 
         var iv = RandomNumberGenerator.GetBytes(16); //The IV is always 16 bytes for AES-CBC
-        byte[] keys = DeriveKeys(plainBytes, iv);
+        byte[] keys = DeriveKeys(passwordBytes, iv);
 
         using Aes aes = Aes.Create();
         aes.Mode = CipherMode.CBC;
